@@ -142,11 +142,7 @@ namespace raksha {
         public string[] variables = null;
         [DefaultValue(TimeSpanUnit.None)]
         public TimeSpanUnit timeSpanUnit = TimeSpanUnit.None;
-        /// <summary>
-        /// The DefaultValue of 0 does not equal false, so a serializer comparing against it may
-        /// still write this flag.
-        /// </summary>
-        [DefaultValue(0)]
+        [DefaultValue(false)]
         public bool isEnumBitfield = false;
         [DefaultValue(false)]
         public bool legacyExtensions = false;
@@ -170,10 +166,8 @@ namespace raksha {
         #region properties - detail
         [JsonIgnore]
         public bool IsOptional {
-            // A field that has a default value is not counted as optional, even when its contract
-            // is Optional, so it gets a plain type rather than Option.
             get {
-                return contract == FieldContract.Optional && defaultValue == null; }
+                return contract == FieldContract.Optional; }
         }
         [JsonIgnore]
         public bool IsRepeated { 
@@ -408,8 +402,6 @@ namespace raksha {
                 if (type == FieldType.Float) dv = dv+"f";
                 if (type == FieldType.Enumeration) dv = table + "."+dv;
                 if (type == FieldType.Reference && referenceInRoot().tableMessage.GetPrimaryKey().type == FieldType.String) dv = "\""+dv+"\"";
-                // Once an optional field has a default it is no longer IsOptional, so this branch
-                // only runs for values that are both non-null and optional.
                 if (IsOptional && defaultValue != null) return "Some("+dv+")";
                 // An enumeration default is qualified with the Scala type, which overrides the
                 // table-prefixed text built above.
@@ -626,12 +618,13 @@ namespace raksha {
         public FieldElement[] GetAllFields(object value = null) {            
             if (oneOf != null && oneOf.Length > 0) {
                 if (value == null) {
-                    // With no value, the cached allFields is returned and holds only the declared
-                    // fields, not any oneOf fields.
+                    // With no value, the cached allFields is returned and holds the declared fields
+                    // followed by the fields of each oneOf entry's message, in oneOf order.
                     if (allFields != null) {
                         return allFields;
                     } else {
                         List<FieldElement> allFieldsList = new List<FieldElement>(fields);
+                        foreach (var oneOfField in oneOf) allFieldsList.AddRange(oneOfField.tableMessage.fields);
                         allFields = allFieldsList.ToArray();
                         return allFields;
                     }

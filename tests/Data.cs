@@ -3,6 +3,9 @@ namespace shop {
     public class Item {
     }
 
+    public class Circle {
+    }
+
     public enum Colour {
         Red
     }

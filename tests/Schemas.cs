@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using raksha;
 
 namespace raksha.Tests {
@@ -13,6 +14,34 @@ namespace raksha.Tests {
 
         public static TopLevelElement Enumeration(string name) {
             return new TopLevelElement { enumeration = new EnumElement { name = name } };
+        }
+
+        public static FieldElement Field(string name, FieldType type, FieldContract contract = FieldContract.Required, string table = null, object defaultValue = null) {
+            return new FieldElement { name = name, type = type, contract = contract, table = table, defaultValue = defaultValue };
+        }
+
+        /// <summary>A table of the root message, with an index on indexedField where one is named.</summary>
+        public static FieldElement Table(string name, string table, string indexedField) {
+            var field = Field(name, FieldType.Embedded, FieldContract.Repeated, table);
+            if (indexedField != null) field.AddIndex(new IndexField { name = name + "By" + indexedField, fields = new[] { indexedField } });
+            return field;
+        }
+
+        /// <summary>
+        /// Package "shop": the root ShopDatabase holds items (indexed by their Int32 id) and parts
+        /// (indexed by their String code); Item has an id and the given fields.
+        /// </summary>
+        public static SuperSchema Shop(params FieldElement[] itemFields) {
+            var fields = new List<FieldElement> { Field("id", FieldType.Int32) };
+            fields.AddRange(itemFields);
+            var part = new MessageElement { name = "Part", primaryKey = "code", fields = new[] { Field("code", FieldType.String) } };
+            return new SuperSchema(new[] {
+                Package("shop", "ShopDatabase"),
+                Message("ShopDatabase", Table("items", "Item", "id"), Table("parts", "Part", "code")),
+                Message("Item", fields.ToArray()),
+                new TopLevelElement { message = part },
+                Enumeration("Colour")
+            });
         }
     }
 }
