@@ -77,5 +77,55 @@ namespace raksha.Tests {
             Assert.Equal("0", price.scalaBuilderValue);
             Assert.Equal("None", maybe.scalaTypeDefaultValue);
         }
+        [Fact]
+        public void ReferencesResolveThroughTheRootDatabaseOfTheirPackage() {
+            var parent = Field("parent", FieldType.Reference, table: "Item");
+            var supplier = new FieldElement { name = "supplier", type = FieldType.Reference, table = "Supplier", tablePackage = "trade" };
+            var agent = new FieldElement { name = "agent", type = FieldType.Reference, table = "Agent", tablePackage = "trade" };
+            var bin = Field("bin", FieldType.Reference, table: "Bin");
+            var container = new SchemaContainer();
+            container.Add(Shop(parent, supplier, agent, bin));
+            container.Add(new SuperSchema(new[] { Package("trade", "TradeDatabase"), Message("TradeDatabase", Table("suppliers", "Supplier", "id")),
+                Message("Supplier", Field("id", FieldType.Int64)), Message("Agent", Field("id", FieldType.Int32)) }));
+
+            Assert.Equal("items", parent.referenceInRoot().name);
+            Assert.Equal(new[] { "itemsByid", "ShopDatabase", "shop.Item", "Int", "shopDatabase" },
+                new[] { parent.scalaReferenceIndexProperty, parent.scalaReferenceRoot, parent.scalaReferenceType, parent.scalaReferenceKeyType, parent.scalaReferenceInstanceRoot });
+            Assert.False(parent.isTableForeign);
+            Assert.Equal(new[] { "suppliersByid", "trade.TradeDatabase", "trade.Supplier", "Long", "tradeDatabase" },
+                new[] { supplier.scalaReferenceIndexProperty, supplier.scalaReferenceRoot, supplier.scalaReferenceType, supplier.scalaReferenceKeyType, supplier.scalaReferenceInstanceRoot });
+            Assert.True(supplier.isTableForeign);
+            Assert.Equal("MissingFromRootDatabaseAgent", agent.scalaReferenceIndexProperty);
+            Assert.Equal("MissingFromRootDatabaseBin", bin.scalaReferenceIndexProperty);
+        }
+
+        [Fact]
+        public void FieldsBindToTheDataClassOfTheirMessage() {
+            var parent = Field("parent", FieldType.Reference, table: "Item");
+            var since = Field("since", FieldType.DateTime);
+            var until = Field("until", FieldType.Duration);
+            var title = Field("title", FieldType.String);
+            var codes = Field("codes", FieldType.Int32, FieldContract.Repeated);
+            var maybe = Field("maybe", FieldType.Int32, FieldContract.Optional);
+            var sizes = Field("sizes", FieldType.Int64, FieldContract.Repeated);
+            var schema = Shop(parent, since, until, title, codes, maybe, sizes);
+            new SchemaContainer().Add(schema);
+            schema.Container.ResolveTypes(typeof(shop.Item).Assembly, false);
+            var item = new shop.Item();
+
+            Assert.Equal(7, parent.csSetValue(item, "7"));
+            since.csSetValue(item, 1500);
+            until.csSetValue(item, "2500");
+            title.csSetValue(item, "hat");
+            Assert.Equal(new object[] { 7, 1500L, 2500L, "hat" }, new[] { item.parent_id, item.sinceMsecs, until.csGetValue(item), title.csGetValue(item) });
+            Assert.Equal(new[] { "parent_id", "sinceMsecs", "until", "title" }, new[] { parent.field.Name, since.field.Name, until.field.Name, title.field.Name });
+
+            Assert.Equal(new[] { typeof(int), typeof(int), typeof(long) }, new[] { codes.csUnderlyingType(), maybe.csUnderlyingType(), sizes.csUnderlyingType() });
+            Assert.Equal(3, codes.csConvert("3"));
+            Assert.Equal(0, maybe.csConvert("", 5));
+            Assert.Equal(12, parent.csConvert("12", -1));
+            Assert.Equal(-1, parent.csConvert("", -1));
+            Assert.Equal("none", title.csConvert(null, "none"));
+        }
     }
 }

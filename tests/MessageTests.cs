@@ -29,5 +29,43 @@ namespace raksha.Tests {
             Assert.Equal(new[] { "x", "y", "a", "c" }, Names(derived.message.GetAllFields()));
             Assert.Equal(new[] { "a", "z" }, Names(inheriting.GetAllFields()));
         }
+        [Fact]
+        public void SubclassesTakeTheInterfaceOfTheirPolymorphicBase() {
+            var animal = new MessageElement { name = "Animal", polymorphic = true };
+            var dog = new MessageElement { name = "Dog", baseClass = "Animal", baseClassPackage = "shop" };
+            var pet = Field("pet", FieldType.Embedded, table: "Animal");
+            var container = new SchemaContainer();
+            container.Add(new SuperSchema(new[] { Package("shop", null), new TopLevelElement { message = animal }, Message("Kennel", pet) }));
+            container.Add(new SuperSchema(new[] { Package("zoo", null), new TopLevelElement { message = dog }, Message("Plain") }));
+            var plain = dog.schema.GetMessage("Plain", null);
+
+            Assert.Equal(new[] { "IAnimal", "shop.IAnimal" }, new[] { animal.scalaInterfaceName, animal.scalaInterfaceFullName });
+            Assert.Equal(new[] { "IAnimal", "shop.IAnimal" }, new[] { dog.scalaInterfaceName, dog.scalaInterfaceFullName });
+            Assert.Equal(new[] { "CANNOT_FIND_BASE_TYPE", "CANNOT_FIND_BASE_TYPE" }, new[] { plain.scalaInterfaceName, plain.scalaInterfaceFullName });
+            Assert.Same(animal, dog.GetBaseClassMessage());
+            Assert.True(animal.hasScalaInterface && dog.hasScalaInterface && dog.isSubClass);
+            Assert.False(animal.isSubClass || plain.hasScalaInterface || plain.isSubClass);
+            Assert.Equal("dog", dog.scalaInstanceName);
+            Assert.Equal("shop.IAnimal", pet.scalaType);
+        }
+
+        [Fact]
+        public void DatabaseTablesAndPrimaryKeys() {
+            var schema = Shop(Field("codes", FieldType.Int32, FieldContract.Repeated), Field("part", FieldType.Embedded, table: "Part"));
+            var root = schema.GetRootMessage();
+            var item = schema.GetMessage("Item", null);
+
+            Assert.Equal(new[] { "items", "parts", "bins" }, Names(root.GetDatabaseFields()));
+            Assert.Empty(item.GetDatabaseFields());
+            Assert.Equal("parts", root.GetDatabaseField("Part", null).name);
+            Assert.Equal("parts", root.GetDatabaseField("Part", "parts").name);
+            Assert.Null(root.GetDatabaseField("Part", "spares"));
+            Assert.Equal("id", item.GetPrimaryKey().name);
+            Assert.Equal("code", schema.GetMessage("Part", null).GetPrimaryKey().name);
+            item.primaryKey = "serial";
+            Assert.Null(item.GetPrimaryKey());
+            root.fields[0].AddIndex(new IndexField { name = "itemsByTitle", fields = new[] { "title" } });
+            Assert.Equal(new[] { "itemsByid", "itemsByTitle" }, System.Array.ConvertAll(root.fields[0].indexes, i => i.name));
+        }
     }
 }

@@ -28,8 +28,9 @@ namespace raksha.Tests {
         }
 
         /// <summary>
-        /// Package "shop": the root ShopDatabase holds items (indexed by their Int32 id) and parts
-        /// (indexed by their String code); Item has an id and the given fields.
+        /// Package "shop": the root ShopDatabase holds items (indexed by their Int32 id), parts
+        /// (indexed by their String code) and bins (indexed by a label, not by their id); Item has an
+        /// id and the given fields.
         /// </summary>
         public static SuperSchema Shop(params FieldElement[] itemFields) {
             var fields = new List<FieldElement> { Field("id", FieldType.Int32) };
@@ -37,9 +38,10 @@ namespace raksha.Tests {
             var part = new MessageElement { name = "Part", primaryKey = "code", fields = new[] { Field("code", FieldType.String) } };
             return new SuperSchema(new[] {
                 Package("shop", "ShopDatabase"),
-                Message("ShopDatabase", Table("items", "Item", "id"), Table("parts", "Part", "code")),
+                Message("ShopDatabase", Table("items", "Item", "id"), Table("parts", "Part", "code"), Table("bins", "Bin", "label")),
                 Message("Item", fields.ToArray()),
                 new TopLevelElement { message = part },
+                Message("Bin", Field("id", FieldType.Int32)),
                 Enumeration("Colour")
             });
         }
