@@ -18,6 +18,16 @@ namespace raksha.Tests {
         }
 
         [Fact]
+        public void SortLeavesEveryElementInItsDeclaredOrder() {
+            var element = Message("Item", Field("b", FieldType.Int32), Field("a", FieldType.Int32));
+            element.package = new PackageElement { name = "shop" };
+            element.enumeration = new EnumElement { name = "Colour", values = new[] { new EnumValueElement { name = "Z" }, new EnumValueElement { name = "A" } } };
+            element.Sort();
+            Assert.Equal("b", element.message.fields[0].name);
+            Assert.Equal("Z", element.enumeration.values[0].name);
+        }
+
+        [Fact]
         public void SchemasLinkFieldsToTablesAcrossPackages() {
             var items = new FieldElement { name = "items", contract = FieldContract.Repeated, type = FieldType.Embedded, table = "Item" };
             var supplier = new FieldElement { name = "supplier", type = FieldType.Reference, table = "Supplier", tablePackage = "trade" };
