@@ -239,10 +239,10 @@ namespace raksha {
     				// the lookup property.
     				var index = foundField.indexes
     					.Where(indexField => {
-    					return indexField.fields.Length == 1 && indexField.fields[0] == Pkey.name;
+    					return Pkey != null && indexField.fields.Length == 1 && indexField.fields[0] == Pkey.name;
     				}).FirstOrDefault();
     				if (index == null) {
-    					Console.Out.WriteLine("Missing index property"+tableType.name+" has no index with "+Pkey.name);
+    					Console.Out.WriteLine("Missing index property"+tableType.name+" has no index with "+root.primaryKey);
     					return "MissingFromRootDatabase"+tableType.name;
     				}
     				return index.name;
