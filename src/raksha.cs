@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace raksha {
     public abstract class SchemaElement {
-        [System.ComponentModel.DefaultValue(null)]
+        [DefaultValue(null)]
         public string comment = null;
         [DefaultValue(false)]
         public bool deprecated = false;
@@ -426,7 +426,7 @@ namespace raksha {
                 // A missing tableType counts as foreign. Otherwise the field is foreign when its
                 // table belongs to another schema, and then the reference root is prefixed with
                 // tablePackage.
-                return tableType == null || !(tableType.schema == Parent.schema);
+                return tableType == null || tableType.schema != Parent.schema;
             }
         }
         [JsonIgnore]
@@ -605,15 +605,15 @@ namespace raksha {
 
         public FieldElement[] GetDatabaseFields() {
         	// Database tables are the repeated embedded fields.
-        	return System.Array.FindAll(fields, f => f.contract == FieldContract.Repeated && f.type == FieldType.Embedded);
+        	return Array.FindAll(fields, f => f.contract == FieldContract.Repeated && f.type == FieldType.Embedded);
         }
         public FieldElement GetDatabaseField(string tableName, string fieldName) {
-        	return System.Array.Find(fields, f => f.contract == FieldContract.Repeated && f.type == FieldType.Embedded && f.table == tableName && (string.IsNullOrEmpty(fieldName) || f.name == fieldName));
+        	return Array.Find(fields, f => f.contract == FieldContract.Repeated && f.type == FieldType.Embedded && f.table == tableName && (string.IsNullOrEmpty(fieldName) || f.name == fieldName));
         }
         public FieldElement GetPrimaryKey() {
 			// This returns null when no field carries the primaryKey name, which is "id" by
 			// default.
-			return System.Array.Find(fields, f => f.name == primaryKey);
+			return Array.Find(fields, f => f.name == primaryKey);
         }
         public FieldElement[] GetAllFields(object value = null) {            
             if (oneOf != null && oneOf.Length > 0) {
