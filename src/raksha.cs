@@ -233,8 +233,8 @@ namespace raksha {
 						Console.Out.WriteLine("Missing root field, type "+tableType.name+" is not registered in root");
 						return "MissingFromRootDatabase"+tableType.name;
 					}
-                    var root = foundField.tableMessage;
-					var Pkey = root.GetPrimaryKey();
+                    var referencedMessage = foundField.tableMessage;
+					var Pkey = referencedMessage.GetPrimaryKey();
     				// Only an index made of the primary key alone is accepted; its name becomes
     				// the lookup property.
     				var index = foundField.indexes
@@ -242,7 +242,7 @@ namespace raksha {
     					return Pkey != null && indexField.fields.Length == 1 && indexField.fields[0] == Pkey.name;
     				}).FirstOrDefault();
     				if (index == null) {
-    					Console.Out.WriteLine("Missing index property"+tableType.name+" has no index with "+root.primaryKey);
+    					Console.Out.WriteLine("Missing index property"+tableType.name+" has no index with "+referencedMessage.primaryKey);
     					return "MissingFromRootDatabase"+tableType.name;
     				}
     				return index.name;
@@ -454,15 +454,15 @@ namespace raksha {
                 // The field is looked up lazily and cached only once Parent and its runtime type
                 // are known, so reading it earlier returns null and tries again later.
                 if (_field == null && Parent != null && Parent.type != null) {
-    				var type = Parent.type;
+    				var parentType = Parent.type;
     				// A reference is stored in a field with the "_id" suffix, and a date or
     				// duration in one with the "Msecs" suffix. If that field does not exist, the
     				// plain name is used instead.
     				if (this.type == FieldType.Reference) 
-    					_field = type.GetField(name+REFERENCE_SUFFIX);
+    					_field = parentType.GetField(name+REFERENCE_SUFFIX);
     				if (this.type == FieldType.DateTime || this.type == FieldType.Duration) 
-    					_field = type.GetField(name+MSECS_SUFFUX);
-    				if (_field == null) _field = type.GetField(name);
+    					_field = parentType.GetField(name+MSECS_SUFFUX);
+    				if (_field == null) _field = parentType.GetField(name);
     			}
 				return _field;
 			}
